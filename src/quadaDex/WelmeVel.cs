@@ -1,0 +1,253 @@
+using System;
+using System.Security.Principal;
+using System.Windows.Forms;
+
+namespace quadaDex
+{
+    /// <summary>
+    /// Static helpers for reading and comparing version strings and for checking whether the
+    /// process runs with administrator rights.
+    /// </summary>
+    public class WelmeVel
+    {
+        public static string VersionStr
+        {
+            get { return GetVersionStr(Application.ExecutablePath); }
+        }
+
+        ///  <summary>
+        /// 获取exe程序的版本号
+        /// </summary>
+        /// <param name="exe_path"></param>
+        /// <returns></returns>
+        public static string GetVersionStr(string exe_path)
+        {
+
+            try
+            {
+                // Any failure, such as a missing file or a bad path, gives an empty string rather
+                // than an exception.
+                return System.Diagnostics.FileVersionInfo.GetVersionInfo(exe_path).ProductVersion;
+            }
+            catch
+            {
+                return "";
+            }
+        }
+
+        /// <summary>
+        /// Splits "a.b.c.d" into a soft version a.b and a revision c.d, both as doubles; "1.2.3"
+        /// gives 1.2 and 3. Other part counts leave both at 0, and parts that fail to parse become
+        /// 0.
+        /// </summary>
+        public static void GetVerByVerStr(string ver, out double _softVer, out double _reVer)
+        {
+
+            _softVer = 0;
+            _reVer = 0;
+            string[] tmps = ver.Split('.');
+
+            switch (tmps.Length)
+            {
+                case 1:
+                    _softVer = tmps[0].ToDouble(0);
+                    break;
+                case 2:
+                    // With two parts the whole string already reads as one double, e.g. "1.10"
+                    // gives 1.1, so "1.10" and "1.1" compare equal here.
+                    _softVer = ver.ToDouble(0);
+                    break;
+                case 3:
+                    _softVer = (tmps[0] + "." + tmps[1]).ToDouble(0);
+                    _reVer = tmps[2].ToDouble(0);
+                    break;
+                case 4:
+                    _softVer = (tmps[0] + "." + tmps[1]).ToDouble(0);
+                    _reVer = (tmps[2] + "." + tmps[3]).ToDouble(0);
+                    break;
+            }
+        }
+
+
+        /// <summary>
+        /// 比较新旧版本(返回：1新版本较新，-1新版本较旧，0一样新,-1000版本错误格式)
+        /// </summary>
+        public static int CompareVer(string oldVer, string newVer)
+        {
+            if (oldVer == newVer)
+            {
+                return 0;
+            }
+
+            string old_v = oldVer;
+            string new_v = newVer;
+
+            if (old_v.StartsWith("v", StringComparison.OrdinalIgnoreCase))
+            {
+                old_v = old_v.Substring(1);
+            }
+            if (new_v.StartsWith("v", StringComparison.OrdinalIgnoreCase))
+            {
+                new_v = new_v.Substring(1);
+            }
+
+            bool hasErr = false;
+            // Dots and underscores are the only separators allowed; any other character sends the
+            // string through GetVer to dig out a numeric run.
+            if (!(old_v.Replace(".", "").Replace("_", "")).IsInt())
+            {
+                old_v = GetVer(old_v);
+                hasErr = true;
+                if (old_v.Length == 0)
+                {
+                    return -1000;
+                }
+            }
+            if (!(new_v.Replace(".", "").Replace("_", "")).IsInt())
+            {
+                new_v = GetVer(new_v);
+                hasErr = true;
+                if (new_v.Length == 0)
+                {
+                    return -1000;
+                }
+            }
+
+            string[] odlVs = old_v.Split("._".ToCharArray());
+            string[] newVs = new_v.Split("._".ToCharArray());
+
+            for (int i = 0; i < newVs.Length; i++)
+            {
+
+                int newV = newVs[i].ToInt();
+                int oldV = 0;
+                if (odlVs.Length > i)
+                {
+                    oldV = odlVs[i].ToInt();
+                }
+                if (newV > oldV)
+                    return 1;
+                else if (newV < oldV)
+                    return -1;
+            }
+            // A tie reached only after GetVer had to extract digits cannot be trusted as equal, so
+            // it is reported as a format error.
+            if (hasErr)
+            {
+                return -1000;
+            }
+
+            return 0;
+        }
+
+
+        /// <summary>
+        /// Pulls the trailing run of digits and dots out of a label after dropping some fixed
+        /// words. "abc1.2" gives "1.2"; with no trailing run, the last run found anywhere is used;
+        /// with no digits at all it gives "".
+        /// </summary>
+        public static string GetVer(string _VerStr)
+        {
+            bool hasj = false;
+            string verStr = _VerStr.Replace("最新破解版", "").Replace("中文版", "").Replace("完美直装版", "");
+
+            int geshu0 = verStr.Length;
+
+            for (; geshu0 >= 1; geshu0--)
+            {
+                string s0 = verStr.Substring(geshu0 - 1, 1);
+                if (s0 != "." && !s0.IsInt())
+                {
+                    break;
+                }
+                hasj = true;
+            }
+
+            if (hasj)
+            {
+                string v_str = verStr.Substring(geshu0);
+                // When the tail is a bare integer with no dot, an earlier dotted run is preferred
+                // if one exists, so "v1.5build7" yields "1.5".
+                if (v_str.IsInt())
+                {
+                    string p_vstr = GetVer(verStr.Substring(0, geshu0));
+                    if (p_vstr.Length > 0)
+                    {
+                        return p_vstr;
+                    }
+                }
+                return v_str;
+            }
+            else
+            {
+                geshu0 = verStr.Length;
+                int _pos = -1;
+                for (; geshu0 >= 1; geshu0--)
+                {
+                    string s0 = verStr.Substring(geshu0 - 1, 1);
+                    if (s0 == "." || s0.IsInt())
+                    {
+                        if (_pos == -1)
+                        {
+                            _pos = geshu0 - 1;
+                        }
+                        hasj = true;
+                    }
+                    else if (_pos != -1)
+                    {
+                        break;
+                    }
+                }
+
+                if (hasj)
+                {
+                    // The inner loop stops just before the first non-digit after the run, so
+                    // geshu0 is the start index and _pos the end index of the run.
+                    return verStr.Substring(geshu0, _pos - geshu0 + 1);
+                }
+                else
+                {
+                    return "";
+                }
+            }
+        }
+
+
+        /// <summary>
+        /// 比较新旧版本(返回：1新版本较新，-1新版本较旧，0一样)
+        /// </summary>
+        public static int CompareVer(double _old_softVer, double _old_reVer, double _new_softVer, double _new_reVer)
+        {
+            if (_old_softVer < _new_softVer)
+            {
+                return 1;
+            }
+            else if (_old_softVer == _new_softVer)
+            {
+                if (_old_reVer < _new_reVer)
+                {
+                    return 1;
+                }
+                else if (_old_reVer == _new_reVer)
+                {
+                    return 0;
+                }
+                else
+                {
+                    return -1;
+                }
+            }
+            else
+            {
+                return -1;
+            }
+        }
+
+
+        public static bool IsAdministrator()
+        {
+            WindowsPrincipal principal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
+            return principal.IsInRole(WindowsBuiltInRole.Administrator);
+        }
+    }
+}
