@@ -347,8 +347,8 @@ namespace WelveVio
             var fileManu = System.Windows.Forms.Application.StartupPath + "\\UserDb\\Manufacturer.ini";
             if (System.IO.File.Exists(fileManu))
             {
-                Ini ini = new Ini(fileManu);
-                return ini.ReadIni(Manufacturer, "name", Manufacturer);
+                IniFile ini = new IniFile(fileManu);
+                return ini.ReadValue(Manufacturer, "name", Manufacturer);
             }
             // Exact, case-sensitive matches only; unknown vendors are returned unchanged.
             switch (Manufacturer)
@@ -488,7 +488,7 @@ namespace WelveVio
         {
             if (getbyXML)
             {
-                Storage mStor = new Storage();
+                clsStorage mStor = new clsStorage();
                 // Each item becomes its own node with the label as its name and the summary as its
                 // "value" attribute.
                 void addValue(string name, string value)
@@ -508,7 +508,7 @@ namespace WelveVio
                     // label, so disk nodes are told apart only by order.
                     addValue(i == 0 ? "主硬盘 " : "硬盘", lstDisk[i]);
                 }
-                return mStor.XMLText;
+                return mStor.GetXMLText();
             }
             else
             {

@@ -31,7 +31,7 @@ namespace talveVik
         void AddParameter(string name, Object value);
         void ClearParameter(Object name, Object value);
         Object[] GetParameter();
-        Object[] GetParameter(DrareFen mySQL);
+        Object[] GetParameter(drareFen mySQL);
         /// <summary>
         /// Statements run between BeginTransaction and Commit take effect together at Commit.
         /// </summary>
@@ -41,16 +41,16 @@ namespace talveVik
         int ChangePwd(String newPwd);
         DataSet ReadData(string sql);
         DataSet ReadData(string sql, Object[] Parameter);
-        DataSet ReadData(string sql, DrareFen mySQL);
+        DataSet ReadData(string sql, drareFen mySQL);
         DataSet ReadData(string tableName, string id);
         int ExecuteNonQuery(string sql, Object[] Parameter);
-        int ExecuteNonQuery(string sql, DrareFen mySQL);
-        int ExecuteNonQuery(DrareFen mySQL, string wheresql, bool IsAdd);
-        int Insert(DrareFen mySQL);
-        int Update(DrareFen mySQL, string wheresql);
+        int ExecuteNonQuery(string sql, drareFen mySQL);
+        int ExecuteNonQuery(drareFen mySQL, string wheresql, bool IsAdd);
+        int Insert(drareFen mySQL);
+        int Update(drareFen mySQL, string wheresql);
         int ExecuteNonQuery(string sql);
         int DelById(string tableName, string id);
-        int CreateDb(DrareFen mySQL);
+        int CreateDb(drareFen mySQL);
         void Free();
         /// <summary>
         /// Read after a failing call to get the message for that failure.
