@@ -34,7 +34,7 @@ namespace IxreRio
                 // waiting for a challenge.
                 myHttp.PreAuthenticate = true;
                 myHttp.Method = "DELETE";
-                myHttp.GetResponse();
+                myHttp.GetResponse().Close();
                 // Returns 1 on success and 0 on any error, including a missing file.
                 return 1;
             }
@@ -116,7 +116,7 @@ namespace IxreRio
                 write.Close();
                 // The upload is only sent and checked when the response is requested, after the
                 // request stream has been closed.
-                myHttp.GetResponse();
+                myHttp.GetResponse().Close();
             }
             catch (Exception ex)
             {

@@ -92,6 +92,7 @@ namespace quadaDex
                             {
                                 hosts.RemoveAt(j);
                                 isExist = true;
+                                change = true;
                                 continue;
                             }
                             else
@@ -111,6 +112,7 @@ namespace quadaDex
                                     if (lsnew[i].IsDel)
                                     {
                                         hosts.RemoveAt(j);
+                                        change = true;
                                     }
                                     isExist = true;
                                     continue;
