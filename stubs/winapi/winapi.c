@@ -2,7 +2,8 @@
  * Stand-in for the few Windows DLL functions that quadaDex calls, built as libwinapi.so and
  * reached under Mono through the dllmap in quadaDex.dll.config:
  *  - kernel32: the profile API (GetPrivateProfileString, WritePrivateProfileString), doing the
- *    real work on the INI file that the call names, and GetShortPathName;
+ *    real work on the INI file that the call names (backslashes in its path are separators),
+ *    and GetShortPathName;
  *  - winmm.dll: a sound device, not rebuilt. mciSendString and PlaySound only succeed; when the
  *    environment variable WINMM_LOG names a file, each call is appended to it as one line;
  *  - msi.dll: MsiQueryProductState stands in for the Windows Installer product list, read from
@@ -18,9 +19,21 @@
 
 typedef struct { char **v; int n, cap; } lines_t;
 
+/* Opens a file named the Windows way: backslashes are taken as separators. */
+static FILE *open_file(const char *path, const char *mode)
+{
+    char *p = strdup(path), *c;
+    FILE *f;
+    for (c = p; *c; c++)
+        if (*c == '\\') *c = '/';
+    f = fopen(p, mode);
+    free(p);
+    return f;
+}
+
 static void read_lines(const char *path, lines_t *l)
 {
-    FILE *f = fopen(path, "rb");
+    FILE *f = open_file(path, "rb");
     char *line = NULL;
     size_t cap = 0;
     ssize_t len;
@@ -129,7 +142,7 @@ int64_t WritePrivateProfileString(const char *section, const char *key, const ch
         }
     }
     if (start >= 0 && end < 0) end = l.n;
-    f = fopen(file, "wb");
+    f = open_file(file, "wb");
     if (!f) {
         free_lines(&l);
         return 0;
