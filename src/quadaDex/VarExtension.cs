@@ -9,6 +9,25 @@ namespace quadaDex
     /// </summary>
     public static class VarExtension
     {
+        /// <summary>
+        /// Runs the conversion, or gives defValue for null, DBNull or a value it rejects.
+        /// </summary>
+        private static T ConvertOr<T>(object value, T defValue, Func<object, T> convert)
+        {
+            try
+            {
+                if (value == null || value is DBNull)
+                {
+                    return defValue;
+                }
+                return convert(value);
+            }
+            catch
+            {
+                return defValue;
+            }
+        }
+
         public static int ToInt(this object value)
         {
             return value.ToInt(0);
@@ -19,18 +38,7 @@ namespace quadaDex
         /// </summary>
         public static int ToInt(this object value, int defValue)
         {
-            try
-            {
-                if (value == null || value is DBNull)
-                {
-                    return defValue;
-                }
-                return Convert.ToInt32(value);
-            }
-            catch
-            {
-                return defValue;
-            }
+            return ConvertOr(value, defValue, Convert.ToInt32);
         }
 
         public static long ToInt64(this object value)
@@ -40,66 +48,22 @@ namespace quadaDex
 
         public static long ToInt64(this object value, long defValue)
         {
-            try
-            {
-                if (value == null || value is DBNull)
-                {
-                    return defValue;
-                }
-                return Convert.ToInt64(value);
-            }
-            catch
-            {
-                return defValue;
-            }
+            return ConvertOr(value, defValue, Convert.ToInt64);
         }
 
         public static decimal ToDecimal(this object value, decimal defValue)
         {
-            try
-            {
-                if (value == null || value is DBNull)
-                {
-                    return defValue;
-                }
-                return Convert.ToDecimal(value);
-            }
-            catch
-            {
-                return defValue;
-            }
+            return ConvertOr(value, defValue, Convert.ToDecimal);
         }
 
         public static double ToDouble(this object value, double defValue)
         {
-            try
-            {
-                if (value == null || value is DBNull)
-                {
-                    return defValue;
-                }
-                return Convert.ToDouble(value);
-            }
-            catch
-            {
-                return defValue;
-            }
+            return ConvertOr(value, defValue, Convert.ToDouble);
         }
 
         public static DateTime ToDateTime(this object value, DateTime defValue)
         {
-            try
-            {
-                if (value == null || value is DBNull)
-                {
-                    return defValue;
-                }
-                return Convert.ToDateTime(value);
-            }
-            catch
-            {
-                return defValue;
-            }
+            return ConvertOr(value, defValue, Convert.ToDateTime);
         }
 
         /// <summary>
@@ -107,18 +71,7 @@ namespace quadaDex
         /// </summary>
         public static bool ToBool(this object value)
         {
-            try
-            {
-                if (value == null || value is DBNull)
-                {
-                    return false;
-                }
-                return Convert.ToBoolean(value);
-            }
-            catch
-            {
-                return false;
-            }
+            return ConvertOr(value, false, Convert.ToBoolean);
         }
 
         /// <summary>

@@ -97,7 +97,7 @@ namespace quadaDex.Tests
         }
 
         [Fact]
-        public void ManyCallsInARowAllFinish()
+        public async Task ManyCallsInARowAllFinish()
         {
             string file = Local("r.txt", new byte[] { 3 });
             Task run = Task.Run(() =>
@@ -109,7 +109,8 @@ namespace quadaDex.Tests
                     Assert.Empty(dav.GetContents("", false));
                 }
             });
-            Assert.True(run.Wait(TimeSpan.FromSeconds(60)), "a call to the server never finished");
+            Assert.True(await Task.WhenAny(run, Task.Delay(TimeSpan.FromSeconds(60))) == run, "a call to the server never finished");
+            await run;
         }
 
         [Fact]
