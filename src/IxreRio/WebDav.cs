@@ -62,18 +62,20 @@ namespace IxreRio
                 myFile.Method = "GET";
                 // A value of -1 disables the request timeout, so large files are not cut off.
                 myFile.Timeout = -1;
-                Stream Out = myFile.GetResponse().GetResponseStream();
+                using (Stream Out = myFile.GetResponse().GetResponseStream())
                 // FileMode.Create overwrites an existing local file.
-                FileStream OutFile = new FileStream(_SavePath, FileMode.Create);
-                byte[] br = new byte[4096];
-                int bytes = Out.Read(br, 0, br.Length);
-                while (bytes > 0)
+                using (FileStream OutFile = new FileStream(_SavePath, FileMode.Create))
                 {
-                    OutFile.Write(br, 0, bytes);
-                    bytes = Out.Read(br, 0, br.Length);
+                    byte[] br = new byte[4096];
+                    int bytes = Out.Read(br, 0, br.Length);
+                    while (bytes > 0)
+                    {
+                        OutFile.Write(br, 0, bytes);
+                        bytes = Out.Read(br, 0, br.Length);
+                    }
+                    OutFile.Close();
+                    Out.Close();
                 }
-                OutFile.Close();
-                Out.Close();
             }
             catch (Exception ex)
             {
@@ -104,7 +106,7 @@ namespace IxreRio
                 // pre-authenticated request with an authentication challenge.
                 myHttp.AllowWriteStreamBuffering = true;
                 Stream write = myHttp.GetRequestStream();
-                FileStream uploadFile = new FileStream(_LocalFile, FileMode.Open);
+                FileStream uploadFile = new FileStream(_LocalFile, FileMode.Open, FileAccess.Read);
                 byte[] bt = new byte[4096];
                 int bytes = uploadFile.Read(bt, 0, bt.Length);
                 while (bytes > 0)
@@ -151,15 +153,12 @@ namespace IxreRio
                     string err2;
                     // Each parent level is created before its child, because MKCOL fails when the
                     // parent is missing. A failure on a level that already exists does not stop
-                    // the loop; only the last error message is kept.
+                    // the loop; only the last level's result is kept.
                     _createdir(_p, out err2);
-                    if (err2.Length > 0)
-                    {
-                        error = err2;
-                    }
+                    error = err2;
                 }
             }
-            // Returns 1 only when every level succeeded, otherwise 0.
+            // Returns 1 when the last level was created, otherwise 0.
             if (error.Length == 0)
             {
                 return 1;

@@ -62,18 +62,17 @@ namespace quadaDex
                                 break;
                             }
                             iCurLen += cur_len;
-                            // Percent is a 0–1 fraction here, yet the final report sends 100, so
-                            // handlers see two scales.
+                            // Percent is a 0–1 fraction, as in the final report.
                             OnProgress?.Invoke(iCurLen, lenTotal, lenTotal == 0 ? 0 : (double)iCurLen / lenTotal); ;
                             streamTarget.Write(buffer, 0, cur_len);
                         }
                         streamTarget.Close();
                     }
-                    OnProgress?.Invoke(lenTotal, lenTotal, 100);
                     if (!File.Exists(targetPath))
                     {
                         return false;
                     }
+                    OnProgress?.Invoke(lenTotal, lenTotal, 1);
 
                 }
                 return true;
@@ -322,7 +321,7 @@ namespace quadaDex
             }
             if (!File.Exists(_toFolder + "\\" + savename) && !Directory.Exists(_toFolder+"\\"+ savename))
             {
-                if (CopyBigFile(filepath, _toFolder + "\\" + savename))
+                if (CopyFileOrFolder(filepath, _toFolder + "\\" + savename) == 0)
                 {
                     OK = true;
                     return _toFolder + "\\" + savename;
@@ -360,7 +359,7 @@ namespace quadaDex
                 string chkfile = _toFolder + "\\" + savefilename + "_" + randomKeys.Next(1000, 9999).ToString() + ext;
                 if (!File.Exists(chkfile) && !Directory.Exists(chkfile))
                 {
-                    if (CopyBigFile(filepath, chkfile))
+                    if (CopyFileOrFolder(filepath, chkfile) == 0)
                     {
                         OK = true;
                         return chkfile;

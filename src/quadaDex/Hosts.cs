@@ -98,11 +98,15 @@ namespace quadaDex
                             else
                             {
                                 // An entry for the same domain with a different IP is removed, and
-                                // the new pair is appended.
+                                // the new pair is appended unless it is already there. A delete
+                                // marker leaves such an entry alone.
                                 if (lsnew[i].IP != hosts[j].IP)
                                 {
-                                    hosts.RemoveAt(j);
-                                    isExist = false;
+                                    if (!lsnew[i].IsDel)
+                                    {
+                                        hosts.RemoveAt(j);
+                                        change = true;
+                                    }
                                     continue;
                                 }
                                 else
@@ -120,7 +124,7 @@ namespace quadaDex
                             }
                         }
                     }
-                    if (!isExist)
+                    if (!isExist && !lsnew[i].IsDel)
                     {
                         change = true;
                         hosts.Add(lsnew[i]);

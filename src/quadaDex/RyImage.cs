@@ -82,13 +82,14 @@ namespace quadaDex
 
                     HttpWebResponse httpResp = (HttpWebResponse)httpReq.GetResponse();
 
-                    Stream stream = httpResp.GetResponseStream();
+                    using (Stream stream = httpResp.GetResponseStream())
+                    {
+                        // Any network or decode failure is swallowed by the catch below, and null
+                        // is returned.
+                        img = Image.FromStream(stream);
 
-                    // Any network or decode failure is swallowed by the catch below, and null is
-                    // returned.
-                    img = Image.FromStream(stream);
-
-                    stream.Close();
+                        stream.Close();
+                    }
                 }
                 catch { }
                 return img;

@@ -23,9 +23,11 @@ namespace quadaDex
                 // Always the same file name, so two instances sharing a folder overwrite each
                 // other's sound.
                 m_musicPath = System.IO.Path.Combine(folder_path, "temp.mp3");
-                System.IO.FileStream fs = new System.IO.FileStream(m_musicPath, System.IO.FileMode.Create);
-                fs.Write(Music, 0, Music.Length);
-                fs.Close();
+                using (System.IO.FileStream fs = new System.IO.FileStream(m_musicPath, System.IO.FileMode.Create))
+                {
+                    fs.Write(Music, 0, Music.Length);
+                    fs.Close();
+                }
             }
             catch (Exception) { }
         }
@@ -40,7 +42,7 @@ namespace quadaDex
         /// <param name="Music">音频字节码</param>
         /// <param name="Handle">句柄 </param>
         public SoundPlay(byte[] Music, IntPtr Handle)
-            : this(Music, @"C:\Windows\", Handle)
+            : this(Music, System.IO.Path.GetTempPath(), Handle)
         { }
         /// <summary>
         /// 播放音频 
@@ -56,13 +58,13 @@ namespace quadaDex
                     {
                         case ".mp3":
                             System.Text.StringBuilder tmep = new System.Text.StringBuilder(260);
-                            // The short 8.3 path has no spaces, so the unquoted MCI "open" command
-                            // sees a single file name.
+                            // The path is quoted, so the MCI "open" command sees a single file name
+                            // even where no short 8.3 name without spaces exists.
                             GetShortPathName(path, tmep, tmep.Capacity);
                             // Closes every MCI device this process opened, including ones
                             // unrelated to this player, so only one MP3 plays at a time.
                             mciSendString("close all", null, 0, m_Handle);
-                            mciSendString("open " + tmep.ToString() + " alias song", null, 0, m_Handle);
+                            mciSendString("open \"" + tmep.ToString() + "\" alias song", null, 0, m_Handle);
                             mciSendString("play song", null, 0, m_Handle);
                             break;
                         // SND_NOSTOP leaves any sound already playing alone, and this call then

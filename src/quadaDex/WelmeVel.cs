@@ -36,8 +36,8 @@ namespace quadaDex
         }
 
         /// <summary>
-        /// Splits "a.b.c.d" into a soft version a.b and a revision c.d, both as doubles; "1.2.3"
-        /// gives 1.2 and 3. Other part counts leave both at 0, and parts that fail to parse become
+        /// Splits "a.b.c.d" into a soft version a.b and a revision c.d, both as doubles, with b
+        /// read as two digits so that minor 10 is above minor 9; "1.2.3" gives 1.02 and 3. Other part counts leave both at 0, and parts that fail to parse become
         /// 0.
         /// </summary>
         public static void GetVerByVerStr(string ver, out double _softVer, out double _reVer)
@@ -53,16 +53,14 @@ namespace quadaDex
                     _softVer = tmps[0].ToDouble(0);
                     break;
                 case 2:
-                    // With two parts the whole string already reads as one double, e.g. "1.10"
-                    // gives 1.1, so "1.10" and "1.1" compare equal here.
-                    _softVer = ver.ToDouble(0);
+                    _softVer = (tmps[0] + "." + tmps[1].PadLeft(2, '0')).ToDouble(0);
                     break;
                 case 3:
-                    _softVer = (tmps[0] + "." + tmps[1]).ToDouble(0);
+                    _softVer = (tmps[0] + "." + tmps[1].PadLeft(2, '0')).ToDouble(0);
                     _reVer = tmps[2].ToDouble(0);
                     break;
                 case 4:
-                    _softVer = (tmps[0] + "." + tmps[1]).ToDouble(0);
+                    _softVer = (tmps[0] + "." + tmps[1].PadLeft(2, '0')).ToDouble(0);
                     _reVer = (tmps[2] + "." + tmps[3]).ToDouble(0);
                     break;
             }
@@ -116,10 +114,14 @@ namespace quadaDex
             string[] odlVs = old_v.Split("._".ToCharArray());
             string[] newVs = new_v.Split("._".ToCharArray());
 
-            for (int i = 0; i < newVs.Length; i++)
+            for (int i = 0; i < Math.Max(newVs.Length, odlVs.Length); i++)
             {
 
-                int newV = newVs[i].ToInt();
+                int newV = 0;
+                if (newVs.Length > i)
+                {
+                    newV = newVs[i].ToInt();
+                }
                 int oldV = 0;
                 if (odlVs.Length > i)
                 {

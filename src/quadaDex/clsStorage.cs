@@ -330,9 +330,8 @@ namespace quadaDex
 
         /// <summary>
         /// Counts rows that match the first attribute and whose second attribute compares to
-        /// sValue2. Relation is read as sValue2 on the left: "&gt;" counts attributes below sValue2
-        /// and "&lt;" counts those above, while the other four compare the attribute with sValue2
-        /// directly. For attribute 3 and sValue2 5, "&gt;" counts the row. A non-numeric attribute
+        /// sValue2. Relation is read with the attribute on the left: "&gt;" counts attributes above
+        /// sValue2 and "&lt;" counts those below. A non-numeric attribute
         /// compares as 0, rows without the attribute are skipped, and an unknown Relation counts
         /// nothing.
         /// </summary>
@@ -350,14 +349,14 @@ namespace quadaDex
                     {
                         if (Relation == ">")
                         {
-                            if (ConvertInt(attr.Value, 0) < sValue2)
+                            if (ConvertInt(attr.Value, 0) > sValue2)
                             {
                                 resultCount += 1;
                             }
                         }
                         else if (Relation == "<")
                         {
-                            if (ConvertInt(attr.Value, 0) > sValue2)
+                            if (ConvertInt(attr.Value, 0) < sValue2)
                             {
                                 resultCount += 1;
                             }

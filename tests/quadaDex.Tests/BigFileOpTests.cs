@@ -56,7 +56,7 @@ namespace quadaDex.Tests
             Assert.True(op.CopyBigFile(source, target));
             Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(target));
             double total = 5 * 1024 * 1024;
-            Assert.Equal(new[] { 0, 0.4, 0.8, 1, 100 }, progress.Select(p => p[2]));
+            Assert.Equal(new[] { 0, 0.4, 0.8, 1, 1 }, progress.Select(p => p[2]));
             Assert.Equal(new[] { 0, 2 * 1024 * 1024, 4 * 1024 * 1024, total, total }, progress.Select(p => p[0]));
         }
 

@@ -63,6 +63,11 @@ namespace quadaDex.Tests
             Assert.Equal(new[] { "1.1.1.2\tb.com", "1.1.1.3\tc.com" }, Lines());
             Assert.Equal(1, Hosts.AddHosts("!1.1.1.2 b.com"));
             Assert.Equal(new[] { "1.1.1.3\tc.com" }, Lines());
+
+            // A marker for an entry that is not there, or for a pair that the file maps to
+            // another IP, changes nothing.
+            Assert.Equal(0, Hosts.AddHosts("!x.com\n!9.9.9.9 c.com"));
+            Assert.Equal(new[] { "1.1.1.3\tc.com" }, Lines());
         }
 
         [Fact]

@@ -38,7 +38,23 @@ namespace quadaDex.Tests
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(mp3));
 
             sound.Play();
-            Assert.Equal("close all\nopen " + mp3 + " alias song\nplay song\n", Sent());
+            Assert.Equal("close all\nopen \"" + mp3 + "\" alias song\nplay song\n", Sent());
+        }
+
+        [Fact]
+        public void BytesWithoutAFolderGoToTheTempFolder()
+        {
+            string mp3 = Path.Combine(Path.GetTempPath(), "temp.mp3");
+            try
+            {
+                new SoundPlay(new byte[] { 4 }, IntPtr.Zero).Play();
+                Assert.Equal(new byte[] { 4 }, File.ReadAllBytes(mp3));
+                Assert.Contains("open \"" + mp3 + "\" alias song", Sent());
+            }
+            finally
+            {
+                File.Delete(mp3);
+            }
         }
 
         [Fact]

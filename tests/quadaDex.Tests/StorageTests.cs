@@ -75,9 +75,9 @@ namespace quadaDex.Tests
             clsStorage stor = new clsStorage("<sss><row g='1' v='3'/><row g='1' v='5'/><row g='1' v='7'/>"
                 + "<row g='1' v='x'/><row g='1'/><row g='2' v='1'/></sss>");
             Assert.Equal(5, stor.GetSelectNodeCount("g", "1"));
-            // The relation reads with 5 on the left: ">" counts values below 5; "x" counts as 0.
-            Assert.Equal(2, stor.GetSelectNodeCount("g", "1", "v", ">", 5));
-            Assert.Equal(1, stor.GetSelectNodeCount("g", "1", "v", "<", 5));
+            // "x" counts as 0.
+            Assert.Equal(1, stor.GetSelectNodeCount("g", "1", "v", ">", 5));
+            Assert.Equal(2, stor.GetSelectNodeCount("g", "1", "v", "<", 5));
             Assert.Equal(1, stor.GetSelectNodeCount("g", "1", "v", "=", 5));
             Assert.Equal(3, stor.GetSelectNodeCount("g", "1", "v", "<>", 5));
             Assert.Equal(2, stor.GetSelectNodeCount("g", "1", "v", ">=", 5));

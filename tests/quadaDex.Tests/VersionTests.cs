@@ -14,6 +14,7 @@ namespace quadaDex.Tests
             Assert.Equal(-1, WelmeVel.CompareVer("V2.0", "v1.9.9"));
             Assert.Equal(0, WelmeVel.CompareVer("1_2_3", "1.2.3"));
             Assert.Equal(1, WelmeVel.CompareVer("1.2", "1.2.1"));
+            Assert.Equal(-1, WelmeVel.CompareVer("1.2.1", "1.2"));
         }
 
         [Fact]
@@ -39,7 +40,11 @@ namespace quadaDex.Tests
             WelmeVel.GetVerByVerStr("1.10", out soft, out re);
             Assert.Equal(new[] { 1.1, 0 }, new[] { soft, re });
             WelmeVel.GetVerByVerStr("1.2.3", out soft, out re);
-            Assert.Equal(new[] { 1.2, 3 }, new[] { soft, re });
+            Assert.Equal(new[] { 1.02, 3 }, new[] { soft, re });
+            double soft9, re9;
+            WelmeVel.GetVerByVerStr("1.9.3", out soft9, out re9);
+            WelmeVel.GetVerByVerStr("1.10.3", out soft, out re);
+            Assert.Equal(1, WelmeVel.CompareVer(soft9, re9, soft, re));
             WelmeVel.GetVerByVerStr("14.32.31332.5", out soft, out re);
             Assert.Equal(new[] { 14.32, 31332.5 }, new[] { soft, re });
             WelmeVel.GetVerByVerStr("1.2.3.4.5", out soft, out re);

@@ -61,6 +61,13 @@ namespace quadaDex.Tests
             string back = Path.Combine(dir, "back.bin");
             Assert.Equal(1, dav.Download(url + "/up.bin", back, out error));
             Assert.Equal(data, File.ReadAllBytes(back));
+
+            // A file that another reader holds open still uploads.
+            using (new FileStream(back, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Assert.Equal(1, dav.Upload("again.bin", back, out error));
+            }
+            Assert.Equal(data, File.ReadAllBytes(Path.Combine(dir, "root", "again.bin")));
         }
 
         [Fact]
