@@ -37,8 +37,8 @@ namespace quadaDex
 
         /// <summary>
         /// Splits "a.b.c.d" into a soft version a.b and a revision c.d, both as doubles, with b
-        /// read as two digits so that minor 10 is above minor 9; "1.2.3" gives 1.02 and 3. Other part counts leave both at 0, and parts that fail to parse become
-        /// 0.
+        /// read as two digits so that minor 10 is above minor 9; "1.2.3" gives 1.02 and 3. Other
+        /// part counts leave both at 0, and parts that fail to parse become 0.
         /// </summary>
         public static void GetVerByVerStr(string ver, out double _softVer, out double _reVer)
         {
