@@ -26,8 +26,7 @@ namespace quadaDex
             // The document always starts as an empty sss root, so lookups under //sss/row find
             // nothing until rows are added.
             xmlDoc = new XmlDocument();
-            string vXMLDefString = "<sss></sss>";
-            xmlDoc.LoadXml(vXMLDefString);
+            xmlDoc.LoadXml("<sss></sss>");
         }
 
         /// <summary>
@@ -258,9 +257,9 @@ namespace quadaDex
         /// </summary>
         public XmlNode InsertAfter(int index)
         {
-            XmlNode newNode = xmlDoc.SelectSingleNode("//sss");
+            XmlNode root = xmlDoc.SelectSingleNode("//sss");
             XmlNode referNode = xmlDoc.SelectSingleNode("//sss/row[" + index + "]");
-            return newNode.InsertAfter(xmlNode, referNode);
+            return root.InsertAfter(xmlNode, referNode);
         }
 
         /// <summary>
@@ -269,9 +268,9 @@ namespace quadaDex
         /// </summary>
         public XmlNode InsertBefore(int index)
         {
-            XmlNode newNode = xmlDoc.SelectSingleNode("//sss");
+            XmlNode root = xmlDoc.SelectSingleNode("//sss");
             XmlNode referNode = xmlDoc.SelectSingleNode("//sss/row[" + index + "]");
-            return newNode.InsertBefore(xmlNode, referNode);
+            return root.InsertBefore(xmlNode, referNode);
         }
 
         /// <summary>
@@ -339,12 +338,12 @@ namespace quadaDex
         {
             try
             {
-                XmlNodeList vXmlNode = xmlDoc.SelectNodes("//sss/row[@" + AttrName + "='" + sValue + "']");
+                XmlNodeList rows = xmlDoc.SelectNodes("//sss/row[@" + AttrName + "='" + sValue + "']");
                 int resultCount = 0;
-                for (int i = 0; i < vXmlNode.Count; i++)
+                for (int i = 0; i < rows.Count; i++)
                 {
-                    XmlNode chileNode = vXmlNode.Item(i);
-                    XmlAttribute attr = chileNode.Attributes[AttrName2];
+                    XmlNode childNode = rows.Item(i);
+                    XmlAttribute attr = childNode.Attributes[AttrName2];
                     if (attr != null)
                     {
                         if (Relation == ">")
