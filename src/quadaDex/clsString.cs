@@ -241,7 +241,6 @@ namespace quadaDex
                 iPos2 = str.IndexOf(point2, iPos + point1.Length);//匹配point2的第一个字符的位置
             }
             string result;
-            result = str;
             // With str "a[x]b", point1 "[", point2 "]" and iPos1 0, iPos is 1 and iPos2 is 3, so
             // the result is "x" and endPos is 4.
             if ((iPos < iPos2) && (iPos >= 0))
