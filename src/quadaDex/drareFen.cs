@@ -16,8 +16,6 @@ namespace quadaDex
         /// </summary>
         public SQLIitem(string _field, Object _value)
         {
-            Field = "";
-
             Field = _field;
             value = _value;
             len = 0;
@@ -26,8 +24,6 @@ namespace quadaDex
 
         public SQLIitem(string _field, Object _value,int _len)
         {
-            Field = "";
-
             Field = _field;
             value = _value;
             len = _len;
@@ -48,12 +44,12 @@ namespace quadaDex
         // 原理： 将每个要保存的字段，都添加到 mySQL 这个List中来，建立等会要保存的字段
         // 然后用  GetInsertSQL() 来获得很方便的insert sql
 
-        string k;
+        string tableName;
 
         public string TableName
         {
-            get { return k; }
-            set {k=value; }
+            get { return tableName; }
+            set { tableName = value; }
         }
         
 
