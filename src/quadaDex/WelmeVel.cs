@@ -111,10 +111,10 @@ namespace quadaDex
                 }
             }
 
-            string[] odlVs = old_v.Split("._".ToCharArray());
+            string[] oldVs = old_v.Split("._".ToCharArray());
             string[] newVs = new_v.Split("._".ToCharArray());
 
-            for (int i = 0; i < Math.Max(newVs.Length, odlVs.Length); i++)
+            for (int i = 0; i < Math.Max(newVs.Length, oldVs.Length); i++)
             {
 
                 int newV = 0;
@@ -123,9 +123,9 @@ namespace quadaDex
                     newV = newVs[i].ToInt();
                 }
                 int oldV = 0;
-                if (odlVs.Length > i)
+                if (oldVs.Length > i)
                 {
-                    oldV = odlVs[i].ToInt();
+                    oldV = oldVs[i].ToInt();
                 }
                 if (newV > oldV)
                     return 1;
@@ -150,29 +150,29 @@ namespace quadaDex
         /// </summary>
         public static string GetVer(string _VerStr)
         {
-            bool hasj = false;
+            bool found = false;
             string verStr = _VerStr.Replace("最新破解版", "").Replace("中文版", "").Replace("完美直装版", "");
 
-            int geshu0 = verStr.Length;
+            int start = verStr.Length;
 
-            for (; geshu0 >= 1; geshu0--)
+            for (; start >= 1; start--)
             {
-                string s0 = verStr.Substring(geshu0 - 1, 1);
-                if (s0 != "." && !s0.IsInt())
+                string ch = verStr.Substring(start - 1, 1);
+                if (ch != "." && !ch.IsInt())
                 {
                     break;
                 }
-                hasj = true;
+                found = true;
             }
 
-            if (hasj)
+            if (found)
             {
-                string v_str = verStr.Substring(geshu0);
+                string v_str = verStr.Substring(start);
                 // When the tail is a bare integer with no dot, an earlier dotted run is preferred
                 // if one exists, so "v1.5build7" yields "1.5".
                 if (v_str.IsInt())
                 {
-                    string p_vstr = GetVer(verStr.Substring(0, geshu0));
+                    string p_vstr = GetVer(verStr.Substring(0, start));
                     if (p_vstr.Length > 0)
                     {
                         return p_vstr;
@@ -182,30 +182,30 @@ namespace quadaDex
             }
             else
             {
-                geshu0 = verStr.Length;
-                int _pos = -1;
-                for (; geshu0 >= 1; geshu0--)
+                start = verStr.Length;
+                int end = -1;
+                for (; start >= 1; start--)
                 {
-                    string s0 = verStr.Substring(geshu0 - 1, 1);
-                    if (s0 == "." || s0.IsInt())
+                    string ch = verStr.Substring(start - 1, 1);
+                    if (ch == "." || ch.IsInt())
                     {
-                        if (_pos == -1)
+                        if (end == -1)
                         {
-                            _pos = geshu0 - 1;
+                            end = start - 1;
                         }
-                        hasj = true;
+                        found = true;
                     }
-                    else if (_pos != -1)
+                    else if (end != -1)
                     {
                         break;
                     }
                 }
 
-                if (hasj)
+                if (found)
                 {
                     // The inner loop stops just before the first non-digit after the run, so
-                    // geshu0 is the start index and _pos the end index of the run.
-                    return verStr.Substring(geshu0, _pos - geshu0 + 1);
+                    // start is the start index and end the end index of the run.
+                    return verStr.Substring(start, end - start + 1);
                 }
                 else
                 {
