@@ -57,14 +57,14 @@ namespace quadaDex
                     switch (type)
                     {
                         case ".mp3":
-                            System.Text.StringBuilder tmep = new System.Text.StringBuilder(260);
+                            System.Text.StringBuilder shortPath = new System.Text.StringBuilder(260);
                             // The path is quoted, so the MCI "open" command sees a single file name
                             // even where no short 8.3 name without spaces exists.
-                            GetShortPathName(path, tmep, tmep.Capacity);
+                            GetShortPathName(path, shortPath, shortPath.Capacity);
                             // Closes every MCI device this process opened, including ones
                             // unrelated to this player, so only one MP3 plays at a time.
                             mciSendString("close all", null, 0, m_Handle);
-                            mciSendString("open \"" + tmep.ToString() + "\" alias song", null, 0, m_Handle);
+                            mciSendString("open \"" + shortPath.ToString() + "\" alias song", null, 0, m_Handle);
                             mciSendString("play song", null, 0, m_Handle);
                             break;
                         // SND_NOSTOP leaves any sound already playing alone, and this call then
