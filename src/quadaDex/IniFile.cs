@@ -63,7 +63,7 @@ namespace quadaDex
             // The buffer and the size passed are both 255, so a longer stored value comes back cut
             // short.
             StringBuilder retVal = new StringBuilder(255);
-            GetPrivateProfileString(section, key, "", retVal, 255, sPath);
+            GetPrivateProfileString(section, key, "", retVal, retVal.Capacity, sPath);
             return retVal.ToString();
         }
         /// <summary>
@@ -75,7 +75,7 @@ namespace quadaDex
         {
             StringBuilder retVal = new StringBuilder(255);
             // When the key or section is absent, the API copies defValue into the buffer instead.
-            GetPrivateProfileString(section, key, defValue, retVal, 255, sPath);
+            GetPrivateProfileString(section, key, defValue, retVal, retVal.Capacity, sPath);
             return retVal.ToString();
         }
 
