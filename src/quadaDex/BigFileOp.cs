@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.IO;
-using System.Linq;
 
 namespace quadaDex
 {
@@ -56,14 +55,14 @@ namespace quadaDex
                                     break;
                                 }
                             }
-                            int cur_len = streamSource.Read(buffer, 0, buffer.Count());
+                            int cur_len = streamSource.Read(buffer, 0, buffer.Length);
                             if (cur_len == 0)
                             {
                                 break;
                             }
                             iCurLen += cur_len;
                             // Percent is a 0–1 fraction, as in the final report.
-                            OnProgress?.Invoke(iCurLen, lenTotal, lenTotal == 0 ? 0 : (double)iCurLen / lenTotal); ;
+                            OnProgress?.Invoke(iCurLen, lenTotal, lenTotal == 0 ? 0 : (double)iCurLen / lenTotal);
                             streamTarget.Write(buffer, 0, cur_len);
                         }
                         streamTarget.Close();
