@@ -111,7 +111,7 @@ namespace quadaDex
                         MemoryStream mStream = new System.IO.MemoryStream(byData);
                         // The MemoryStream is left open because GDI+ may read from the stream for
                         // as long as the Image lives.
-                        return Image.FromStream((Stream)mStream);
+                        return Image.FromStream(mStream);
                     }
                     catch
                     {
@@ -153,14 +153,13 @@ namespace quadaDex
         /// </summary>
         public static bool SaveHighQualityImage(this Image m, String path)
         {
-            sType.ImageType type = sType.ImageType.Png;
             switch (Path.GetExtension(path).ToLower())
             {
-                case ".png": m.Save(path, GetEncoderInfo(type = quadaDex.sType.ImageType.Png), GetEncoderParameters()); break;
-                case ".jpg": m.Save(path, GetEncoderInfo(type = quadaDex.sType.ImageType.Jpeg), GetEncoderParameters()); break;
-                case ".bmp": m.Save(path, GetEncoderInfo(type = quadaDex.sType.ImageType.Bmp), GetEncoderParameters()); break;
-                case ".gif": m.Save(path, GetEncoderInfo(type = quadaDex.sType.ImageType.Gif), GetEncoderParameters()); break;
-                case ".tif": m.Save(path, GetEncoderInfo(type = quadaDex.sType.ImageType.Tiff), GetEncoderParameters()); break;
+                case ".png": m.Save(path, GetEncoderInfo(sType.ImageType.Png), GetEncoderParameters()); break;
+                case ".jpg": m.Save(path, GetEncoderInfo(sType.ImageType.Jpeg), GetEncoderParameters()); break;
+                case ".bmp": m.Save(path, GetEncoderInfo(sType.ImageType.Bmp), GetEncoderParameters()); break;
+                case ".gif": m.Save(path, GetEncoderInfo(sType.ImageType.Gif), GetEncoderParameters()); break;
+                case ".tif": m.Save(path, GetEncoderInfo(sType.ImageType.Tiff), GetEncoderParameters()); break;
                 default: return false;
             }
             return true;
@@ -395,14 +394,14 @@ namespace quadaDex
                 using (Graphics g1 = Graphics.FromImage(tempWmImg))
                 {
                     //设置ColorMatrix
-                    ColorMatrix cMarix = new ColorMatrix();
+                    ColorMatrix cMatrix = new ColorMatrix();
                     // Matrix33 scales the alpha channel, so 0.0 makes the mark invisible and 1.0
                     // keeps its own alpha.
-                    cMarix.Matrix33 = opacity;
+                    cMatrix.Matrix33 = opacity;
 
                     //设置ImageAttributes
                     ImageAttributes iAttributes = new ImageAttributes();
-                    iAttributes.SetColorMatrix(cMarix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
+                    iAttributes.SetColorMatrix(cMatrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
 
                     //以获取的缩放大小绘制水印
                     g1.DrawImage(wmImg, new Rectangle(0, 0, tempWmImg.Width, tempWmImg.Height), 0, 0, wmImg.Width, wmImg.Height, GraphicsUnit.Pixel, iAttributes);
@@ -416,15 +415,15 @@ namespace quadaDex
                 {
                     if (p == WatermarkPosition.FullScreenTile)
                     {
-                        int Spaceing = 100;//间隔
+                        int spacing = 100;//间隔
                         // Equals (w - h)/sqrt2 + sqrt2*h; for a 100x20 mark that is about 56.6 +
                         // 28.3 = 84.9.
                         double length = ((tempWmImg.Width - tempWmImg.Height) / Math.Sqrt(2)) + Math.Sqrt(2) * tempWmImg.Height;//对角线长
                         // The rows run down to twice the image height, because a mark turned 45
                         // degrees reaches up from its anchor row.
-                        for (int y = (length - tempWmImg.Size.Height).ToInt() - 50 + offset_y; y < (image.Size.Height * 2); y += tempWmImg.Size.Height + Spaceing)
+                        for (int y = (length - tempWmImg.Size.Height).ToInt() - 50 + offset_y; y < (image.Size.Height * 2); y += tempWmImg.Size.Height + spacing)
                         {
-                            for (int x = offset_x; x < image.Size.Width; x += tempWmImg.Width + Spaceing)
+                            for (int x = offset_x; x < image.Size.Width; x += tempWmImg.Width + spacing)
                             {
                                 int tempY = y + tempWmImg.Size.Height;
                                 // A tile is drawn only when its rotated extent stays within the
@@ -486,8 +485,8 @@ namespace quadaDex
                     // Text is measured at the final angle so a slanted watermark's whole bounding
                     // box fits within the limit.
                     var size = CalculateRotatedRectSize(g.MeasureString(text, f), angle);
-                    if ((int)size.Width > (int)maxTextSize.Width ||
-                        (int)size.Height > (int)maxTextSize.Height)
+                    if ((int)size.Width > maxTextSize.Width ||
+                        (int)size.Height > maxTextSize.Height)
                     {
                         return fontSize - 1;
                     }
@@ -656,8 +655,8 @@ namespace quadaDex
 
         private static ResizeMode GetMode(int oldWidth, int oldHeight, int newWidth, int newHeight, bool crop)
         {
-            float OldRatio = (float)oldWidth / (float)oldHeight;//原图长宽比
-            float NewRatio = (float)newWidth / (float)newHeight;//新图长宽比
+            float OldRatio = (float)oldWidth / oldHeight;//原图长宽比
+            float NewRatio = (float)newWidth / newHeight;//新图长宽比
             // With crop the box is cut to the target ratio, so the side to keep whole is the one
             // that will be cut less; without crop the box is padded, so the choice is reversed.
             if (crop)//剪裁?
@@ -730,7 +729,7 @@ namespace quadaDex
         public static Image ReSizeW(this Image i, int width)
         {
             // Height follows the ratio: a 400x300 image to width 200 gives 200/400*300 = 150.
-            return i.ReSize(width, ((float)width / (float)i.Width * (float)i.Height).ToInt(), ResizeMode.WidthFirst);
+            return i.ReSize(width, ((float)width / i.Width * i.Height).ToInt(), ResizeMode.WidthFirst);
         }
         //限制最大宽度 如果图片超过宽度将等比 如果比设置的尺寸小就保持原样
         public static Image ResizeMaxW(this Image i, int maxWidth)
@@ -763,7 +762,7 @@ namespace quadaDex
         {
             // Width follows the ratio; it rounds, so the result can differ from the exact ratio by
             // a pixel, which ReSize then handles as a non-matching ratio.
-            return i.ReSize(((float)height / (float)i.Height * (float)i.Width).ToInt(), height, ResizeMode.WidthFirst);
+            return i.ReSize(((float)height / i.Height * i.Width).ToInt(), height, ResizeMode.WidthFirst);
         }
 
 
@@ -844,9 +843,9 @@ namespace quadaDex
             }
             // The intermediate image is disposed after the zoom; Zoom draws into a new bitmap, so
             // the returned image does not depend on it.
-            using (Image TP = i.CropOrFill(NewSize.Width, NewSize.Height, background, interpolationMode))
+            using (Image intermediate = i.CropOrFill(NewSize.Width, NewSize.Height, background, interpolationMode))
             {
-                return TP.Zoom(width, height, interpolationMode);
+                return intermediate.Zoom(width, height, interpolationMode);
             }
 
         }
@@ -886,7 +885,7 @@ namespace quadaDex
                         writer.Write((int)inputMemoryStream.Length); // image length
                         // 22 = 6-byte header + 16-byte directory entry, so the PNG data starts
                         // straight after the directory.
-                        writer.Write((int)22);   // image start
+                        writer.Write(22);   // image start
                         writer.Write(inputMemoryStream.ToArray());
                         writer.Flush();
                         // Rewinds the stream so Icon reads from the start; Icon must be created
