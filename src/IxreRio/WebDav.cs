@@ -194,7 +194,7 @@ namespace IxreRio
             // result.
             myHttp.Headers.Add("Translate: f");
             myHttp.Credentials = new NetworkCredential(_UserName, _Password);
-            string l = "<?xml version=\"1.0\" encoding=\"utf-8\"?><a:propfind xmlns:a=\"DAV:\"><a:prop><a:displayname/><a:iscollection/><a:getlastmodified/></a:prop></a:propfind>";
+            string propfind = "<?xml version=\"1.0\" encoding=\"utf-8\"?><a:propfind xmlns:a=\"DAV:\"><a:prop><a:displayname/><a:iscollection/><a:getlastmodified/></a:prop></a:propfind>";
 
             myHttp.Method = "PROPFIND";
             if (deep)
@@ -209,28 +209,19 @@ namespace IxreRio
             }
             // ContentLength is the character count, which equals the byte count only because the
             // request body is plain ASCII.
-            myHttp.ContentLength = l.Length;
+            myHttp.ContentLength = propfind.Length;
             myHttp.ContentType = "text/xml";
             Stream stream = myHttp.GetRequestStream();
-            stream.Write(Encoding.UTF8.GetBytes(l), 0, Encoding.ASCII.GetBytes(l).Length);
+            stream.Write(Encoding.UTF8.GetBytes(propfind), 0, Encoding.ASCII.GetBytes(propfind).Length);
             stream.Close();
-            StreamReader streamReader;
-            try
-            {
-                streamReader = new StreamReader(((HttpWebResponse)(myHttp.GetResponse())).GetResponseStream());
-            }
-            catch (WebException ex)
-            {
-                throw ex;
-            }
+            StreamReader streamReader = new StreamReader(myHttp.GetResponse().GetResponseStream());
             StringBuilder stringBuilder = new StringBuilder();
             char[] array = new char[1024];
-            int chars = 0;
-            chars = streamReader.Read(array, 0, 1024);
+            int chars = streamReader.Read(array, 0, array.Length);
             while (chars > 0)
             {
                 stringBuilder.Append(array, 0, chars);
-                chars = streamReader.Read(array, 0, 1024);
+                chars = streamReader.Read(array, 0, array.Length);
             }
             streamReader.Close();
             XmlDocument xmlDoc = new XmlDocument();
@@ -245,28 +236,26 @@ namespace IxreRio
             XmlNodeList xmlLastModified = xmlDoc.SelectNodes("//a:prop/a:getlastmodified", xmlN);
             XmlNodeList xmlHREF = xmlDoc.SelectNodes("//a:href", xmlN);
             SortedList<string, ServerFileAttributes> sortedList = new SortedList<string, ServerFileAttributes>();
+            // The four node lists are matched by position, so each response must carry all
+            // three properties; a response lacking one would shift the later entries or index
+            // past the end of a list.
+            for (int i = 0; i < xmlDisplayname.Count; i++)
             {
-                // The four node lists are matched by position, so each response must carry all
-                // three properties; a response lacking one would shift the later entries or index
-                // past the end of a list.
-                for (int i = 0; i < xmlDisplayname.Count; i++)
+                // The server lists the requested folder itself as one of the responses; its
+                // href is compared case-insensitively with the request address, ignoring a
+                // trailing slash, so only its children are returned.
+                if (xmlHREF[i].InnerText.ToLower(new CultureInfo("en-US")).TrimEnd('/') != http.AbsoluteUri.ToLower(new CultureInfo("en-US")).TrimEnd('/'))
                 {
-                    // The server lists the requested folder itself as one of the responses; its
-                    // href is compared case-insensitively with the request address, ignoring a
-                    // trailing slash, so only its children are returned.
-                    if (xmlHREF[i].InnerText.ToLower(new CultureInfo("en-US")).TrimEnd('/') != http.AbsoluteUri.ToLower(new CultureInfo("en-US")).TrimEnd('/'))
-                    {
-                        ServerFileAttributes serverFileAttributes = default(ServerFileAttributes);
-                        serverFileAttributes.Name = xmlDisplayname[i].InnerText;
-                        // The iscollection value is read as an integer, 1 for a folder and 0 for a
-                        // file; any other text throws.
-                        serverFileAttributes.IsFolder = Convert.ToBoolean(Convert.ToInt32(xmlIsCollection[i].InnerText));
-                        serverFileAttributes.Url = xmlHREF[i].InnerText;
-                        serverFileAttributes.LastModified = Convert.ToDateTime(xmlLastModified[i].InnerText);
-                        // Entries are keyed by href, so a duplicate href throws. The list is
-                        // sorted by that address, not by display name.
-                        sortedList.Add(serverFileAttributes.Url, serverFileAttributes);
-                    }
+                    ServerFileAttributes serverFileAttributes = default(ServerFileAttributes);
+                    serverFileAttributes.Name = xmlDisplayname[i].InnerText;
+                    // The iscollection value is read as an integer, 1 for a folder and 0 for a
+                    // file; any other text throws.
+                    serverFileAttributes.IsFolder = Convert.ToBoolean(Convert.ToInt32(xmlIsCollection[i].InnerText));
+                    serverFileAttributes.Url = xmlHREF[i].InnerText;
+                    serverFileAttributes.LastModified = Convert.ToDateTime(xmlLastModified[i].InnerText);
+                    // Entries are keyed by href, so a duplicate href throws. The list is
+                    // sorted by that address, not by display name.
+                    sortedList.Add(serverFileAttributes.Url, serverFileAttributes);
                 }
             }
             return sortedList;
