@@ -61,25 +61,25 @@ namespace WelveVio
                 totalCapacity += Capacity;
                 var Manufacturer = ObjToStr(properties["Manufacturer"].Value);
                 int Speed = properties["Speed"].Value.ToInt();
-                var Other = ObjToStr(properties["PartNumber"].Value);
+                var MemoryType = ObjToStr(properties["PartNumber"].Value);
                 // Part-number hints take precedence over speed; the full "DDR3"/"DDR4" checks run
                 // before the shorter "D4"/"D3" so a part number is classified by its most specific
                 // match.
-                if (Other.IndexOfEx("DDR3") >= 0)
+                if (MemoryType.IndexOfEx("DDR3") >= 0)
                 {
-                    Other = "DDR3";
+                    MemoryType = "DDR3";
                 }
-                else if (Other.IndexOfEx("DDR4") >= 0)
+                else if (MemoryType.IndexOfEx("DDR4") >= 0)
                 {
-                    Other = "DDR4";
+                    MemoryType = "DDR4";
                 }
-                else if (Other.IndexOfEx("D4") >= 0)
+                else if (MemoryType.IndexOfEx("D4") >= 0)
                 {
-                    Other = "DDR4";
+                    MemoryType = "DDR4";
                 }
-                else if (Other.IndexOfEx("D3") >= 0)
+                else if (MemoryType.IndexOfEx("D3") >= 0)
                 {
-                    Other = "DDR3";
+                    MemoryType = "DDR3";
                 }
                 else
                 {
@@ -92,32 +92,32 @@ namespace WelveVio
                         case 333:
                         case 400:
                         {
-                            Other = "DDR";
+                            MemoryType = "DDR";
                             break;
                         }
                         case 533:
                         case 667:
                         case 800:
                         {
-                            Other = "DDR2";
+                            MemoryType = "DDR2";
                             break;
                         }
                         case 1066:
                         case 1333:
                         case 1600:
                         {
-                            Other = "DDR3";
+                            MemoryType = "DDR3";
                             break;
                         }
                         default:
                         {
                             if (Speed == 2400 || Speed == 2133 || Speed == 2666 || Speed == 3200)
                             {
-                                Other = "DDR4";
+                                MemoryType = "DDR4";
                             }
                             else
                             {
-                                Other = "未知";
+                                MemoryType = "未知";
                             }
                         }
                         break;
@@ -139,7 +139,7 @@ namespace WelveVio
                 }
                 // Identical modules produce the same key, so they are grouped and later shown as
                 // "8GB 金士顿 DDR4 2400MHz*2".
-                string Card = Capacity.ToString() + "GB " + Manufacturer + " " + Other + " " + Speed.ToString() + "MHz";
+                string Card = Capacity.ToString() + "GB " + Manufacturer + " " + MemoryType + " " + Speed.ToString() + "MHz";
                 if(dicData.ContainsKey(Card))
                 {
                     dicData[Card]++;
@@ -185,24 +185,24 @@ namespace WelveVio
                 if (ObjToStr(properties["Availability"].Value) == "3")
                 {//工作中
                     var Caption = ObjToStr(properties["Caption"].Value);
-                    var SS = "";
+                    var RamText = "";
                     // Converted to MB by truncating division; a missing value becomes 0 and shows
                     // as "0MB".
                     var AdapterRAM = ObjToStr(properties["AdapterRAM"].Value).ToInt64() / 1024 / 1024;//MB
                     if (AdapterRAM >= 1024)
                     {
                         // Decimal division keeps the fraction, so 1536MB shows as "1.50GB".
-                        SS = (AdapterRAM / 1024M).ToNString("0.00") + "GB";
+                        RamText = (AdapterRAM / 1024M).ToNString("0.00") + "GB";
                     }
                     else
                     {
-                        SS = AdapterRAM.ToString() + "MB";
+                        RamText = AdapterRAM.ToString() + "MB";
                     }
                     if (result.Length > 0)
                     {
                         result += "/";
                     }
-                    result += Caption + "(" + SS + ")";
+                    result += Caption + "(" + RamText + ")";
                 }
             }
             return result;
@@ -237,63 +237,64 @@ namespace WelveVio
 
                 // Binary size in GiB, shown as the "实际" (actual) capacity; the decimal size
                 // computed next is the labelled capacity.
-                Int64 size = disksize / 1024 / 1024 / 1024;//接GB
-                Int64 size2 = disksize / 1000 / 1000 / 1000;//(MB*1000)/1000
-                string str = "";
+                Int64 actualSize = disksize / 1024 / 1024 / 1024;//接GB
+                Int64 labelSize = disksize / 1000 / 1000 / 1000;//(MB*1000)/1000
+                string sizeText = "";
                
                 // Labelled size uses decimal units and integer division: 1000204886016 bytes gives
-                // size2 1000 and "1TB", while size is 931 and the actual part reads "[实际931GB]".
-                if (size2 >= 1000)
+                // labelSize 1000 and "1TB", while actualSize is 931 and the actual part reads
+                // "[实际931GB]".
+                if (labelSize >= 1000)
                 {
-                    str = (size2 / 1000).ToString() + "TB";
+                    sizeText = (labelSize / 1000).ToString() + "TB";
                 }
                 else
                 {
-                    str = size2.ToString() + "GB";
+                    sizeText = labelSize.ToString() + "GB";
                 }
-                if (size >= 1024)
+                if (actualSize >= 1024)
                 {
-                    str = str + "[实际" + (size / 1024.0).ToNString("0.00") + "TB]";
+                    sizeText = sizeText + "[实际" + (actualSize / 1024.0).ToNString("0.00") + "TB]";
                 }
                 else
                 {
-                    str = str + "[实际" + size.ToString() + "GB]";
+                    sizeText = sizeText + "[实际" + actualSize.ToString() + "GB]";
                 }
-                string s = ObjToStr(properties["Caption"].Value);//设备名
-                string t = ObjToStr(properties["MediaType"].Value);
+                string caption = ObjToStr(properties["Caption"].Value);//设备名
+                string mediaType = ObjToStr(properties["MediaType"].Value);
                 // Size text is built before this check, but external and removable drives are
                 // dropped without being added.
-                if(t== "External hard disk media" || t== "Removable Media")
+                if(mediaType== "External hard disk media" || mediaType== "Removable Media")
                 {
                     continue;
                 }
                 // Caption prefixes pick a vendor name; "ST" and "WD" are matched
                 // case-insensitively at the start only.
-                if (s.StartsWith("TOSHIBA", StringComparison.OrdinalIgnoreCase))//东芝
+                if (caption.StartsWith("TOSHIBA", StringComparison.OrdinalIgnoreCase))//东芝
                 {
-                    result.Add(str + " 东芝 " + s);
+                    result.Add(sizeText + " 东芝 " + caption);
                 }
-                else if (s.StartsWith("ST", StringComparison.OrdinalIgnoreCase))
+                else if (caption.StartsWith("ST", StringComparison.OrdinalIgnoreCase))
                 {
-                    result.Add(str + " 希捷 " + s);
+                    result.Add(sizeText + " 希捷 " + caption);
                 }
-                else if (s.StartsWith("WD", StringComparison.OrdinalIgnoreCase))
+                else if (caption.StartsWith("WD", StringComparison.OrdinalIgnoreCase))
                 {
-                    result.Add(str + " 西数 " + s);
+                    result.Add(sizeText + " 西数 " + caption);
                 }
                 else
                 {
-                    int i = VarExtension.IndexOfEx(s, " ");
+                    int i = caption.IndexOfEx(" ");
                     // With no space, or a space at position 0, the caption is used unchanged;
                     // otherwise the first word is translated as the vendor and the rest kept as
                     // the model.
                     if (i <= 0)
                     {
-                        result.Add(str + " " + s);
+                        result.Add(sizeText + " " + caption);
                     }
                     else
                     {
-                        result.Add(str + " " + GetManufacturer(s.Substring(0, i)) + " " + s.Substring(i + 1));
+                        result.Add(sizeText + " " + GetManufacturer(caption.Substring(0, i)) + " " + caption.Substring(i + 1));
                     }
                 }
             }
