@@ -42,7 +42,7 @@ namespace quadaDex
         [DllImport("msi.dll", EntryPoint = "MsiQueryProductState")]
         private static extern INSTALLSTATE MsiQueryProductState(string product);
 
-        private static INSTALLSTATE GetProcuct(string product)
+        private static INSTALLSTATE GetProductState(string product)
         {
             return MsiQueryProductState(product);
         }
@@ -106,7 +106,7 @@ namespace quadaDex
                 bool b_x64 = false;
                 for (int i = 0; i < GUID_X64.Length; i++)
                 {
-                    if (RedistCheck.HaveInstallVc(GUID_X64[i]))
+                    if (HaveInstallVc(GUID_X64[i]))
                     {
                         b_x64 = true;
                         break;
@@ -133,7 +133,7 @@ namespace quadaDex
                 bool b_x64 = false;
                 for (int i = 0; i < GUID_X64.Length; i++)
                 {
-                    if (RedistCheck.HaveInstallVc(GUID_X64[i]))
+                    if (HaveInstallVc(GUID_X64[i]))
                     {
                         b_x64 = true;
                         break;
@@ -384,18 +384,18 @@ namespace quadaDex
             if (Environment.Is64BitOperatingSystem)
             {
                 //检测系统是否已经安装了 WebView2
-                bool b1 = RyRegedit.ExistKey(RegistryHive.LocalMachine, RegistryView.Registry64, @"SOFTWARE\WOW6432Node\Microsoft\EdgeUpdate\Clients\{F3017226-FE2A-4295-8BDF-00C3A9A7E4C5}");
-                bool b2 = RyRegedit.ExistKey(RegistryHive.CurrentUser, RegistryView.Registry64, @"Software\Microsoft\EdgeUpdate\Clients\{F3017226-FE2A-4295-8BDF-00C3A9A7E4C5}");
+                bool machineWide = RyRegedit.ExistKey(RegistryHive.LocalMachine, RegistryView.Registry64, @"SOFTWARE\WOW6432Node\Microsoft\EdgeUpdate\Clients\{F3017226-FE2A-4295-8BDF-00C3A9A7E4C5}");
+                bool perUser = RyRegedit.ExistKey(RegistryHive.CurrentUser, RegistryView.Registry64, @"Software\Microsoft\EdgeUpdate\Clients\{F3017226-FE2A-4295-8BDF-00C3A9A7E4C5}");
                 // The runtime may be registered for all users or only for the current user, so
                 // either key counts.
-                return (b1 || b2);
+                return (machineWide || perUser);
             }
             else
             {
                 //检测系统是否已经安装了 WebView2
-                bool b1 = RyRegedit.ExistKey(RegistryHive.LocalMachine, RegistryView.Registry32, @"SOFTWARE\Microsoft\EdgeUpdate\Clients\{F3017226-FE2A-4295-8BDF-00C3A9A7E4C5}");
-                bool b2 = RyRegedit.ExistKey(RegistryHive.CurrentUser, RegistryView.Registry32, @"Software\Microsoft\EdgeUpdate\Clients\{F3017226-FE2A-4295-8BDF-00C3A9A7E4C5}");
-                return (b1 || b2);
+                bool machineWide = RyRegedit.ExistKey(RegistryHive.LocalMachine, RegistryView.Registry32, @"SOFTWARE\Microsoft\EdgeUpdate\Clients\{F3017226-FE2A-4295-8BDF-00C3A9A7E4C5}");
+                bool perUser = RyRegedit.ExistKey(RegistryHive.CurrentUser, RegistryView.Registry32, @"Software\Microsoft\EdgeUpdate\Clients\{F3017226-FE2A-4295-8BDF-00C3A9A7E4C5}");
+                return (machineWide || perUser);
             }
         }
         /// <summary>
