@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using quadaDex.Pram;
 namespace quadaDex.Pram
 {
     /// <summary>
